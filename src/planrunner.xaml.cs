@@ -126,11 +126,11 @@ namespace ExerciseTimer
 
             double barFloat = 0;
             // currentTimeLeft is -1 after the last tick of a phase, so the bar is left empty then.
-            if (currentTimeMax > 0 && currentTimeLeft >= 0)
+            // A phase of 1 second (or none) also shows an empty bar.
+            if (currentTimeMax > 1 && currentTimeLeft >= 0)
             {
                 // Dividing by max-1 makes the bar full on the first shown value after a tick: with
-                // max 10, the value 9 gives 9/9 = 1. With max 1, it divides by zero and gives
-                // infinity, or NaN for 0/0.
+                // max 10, the value 9 gives 9/9 = 1.
                 barFloat = Convert.ToDouble(currentTimeLeft) / Convert.ToDouble(currentTimeMax-1);
             }
             rectBar.Width = barFloat * rectBarBack.ActualWidth;
