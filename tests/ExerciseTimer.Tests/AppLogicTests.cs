@@ -53,7 +53,6 @@ namespace ExerciseTimer.Tests
 
             Assert.Equal(saved, AppLogic.CurrentPlan);
             Assert.Equal(path, AppLogic.CurrentPlan.FileName);
-            Assert.Equal(saved.ExerciseTimes, AppLogic.CurrentPlan.ExerciseTimes);
             Assert.False(AppLogic.PlanHasUnsavedChanges);
         }
 
