@@ -83,25 +83,27 @@ namespace ExerciseTimer
                 if (fiSource.Exists)
                 {
                     XmlSerializer xmlFileSerializer = new XmlSerializer(typeof(ExercisePlan));
-                    // The reader is only closed on the success path; on a false or exception
-                    // return it stays open.
-                    XmlReader xmlReader = XmlReader.Create(fiSource.FullName);
-                    // CanDeserialize checks the root element, so a non-plan XML file returns false
-                    // instead of throwing.
-                    if (xmlFileSerializer.CanDeserialize(xmlReader))
+                    // The reader is closed on every return, also on false or an exception, so the
+                    // file is not left locked.
+                    using (XmlReader xmlReader = XmlReader.Create(fiSource.FullName))
                     {
-                        plan = xmlFileSerializer.Deserialize(xmlReader) as ExercisePlan;
-                        plan.FileName = fullPath;
-                        // Times are rebuilt from the loaded names, since the per-exercise lists
-                        // are not serialized.
-                        plan.RecalculatePlanTimes();
-                        lastSavedPlan = plan.GetDeepCopy();
-                        xmlReader.Close();
-                        return true;
-                    }
-                    else
-                    {
-                        return false;
+                        // CanDeserialize checks the root element, so a non-plan XML file returns false
+                        // instead of throwing.
+                        if (xmlFileSerializer.CanDeserialize(xmlReader))
+                        {
+                            plan = xmlFileSerializer.Deserialize(xmlReader) as ExercisePlan;
+                            plan.FileName = fullPath;
+                            // Times are rebuilt from the loaded names, since the per-exercise lists
+                            // are not serialized.
+                            plan.RecalculatePlanTimes();
+                            lastSavedPlan = plan.GetDeepCopy();
+                            xmlReader.Close();
+                            return true;
+                        }
+                        else
+                        {
+                            return false;
+                        }
                     }
                 }
                 else
@@ -134,15 +136,18 @@ namespace ExerciseTimer
                 settings.Indent = true;
                 settings.Encoding = System.Text.Encoding.UTF8;
 
-                XmlWriter xmlWriter = XmlWriter.Create(fiDest.FullName, settings);
-                xmlFileSerializer.Serialize(xmlWriter, plan);
-                plan.FileName = fullPath;
-                // The snapshot is taken before the flush; if flushing or closing throws, the plan
-                // already counts as saved though false is returned.
-                lastSavedPlan = plan.GetDeepCopy();
-                xmlWriter.Flush();
-                xmlWriter.Close();
-                return true;
+                // The writer is closed also when writing throws; an error on closing is caught below.
+                using (XmlWriter xmlWriter = XmlWriter.Create(fiDest.FullName, settings))
+                {
+                    xmlFileSerializer.Serialize(xmlWriter, plan);
+                    plan.FileName = fullPath;
+                    xmlWriter.Flush();
+                    xmlWriter.Close();
+                    // The snapshot is taken only after the flush and close succeeded, so a failed
+                    // write leaves the plan unsaved.
+                    lastSavedPlan = plan.GetDeepCopy();
+                    return true;
+                }
             }
             catch (Exception)
             {

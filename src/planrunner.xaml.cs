@@ -130,8 +130,9 @@ namespace ExerciseTimer
             if (currentTimeMax > 1 && currentTimeLeft >= 0)
             {
                 // Dividing by max-1 makes the bar full on the first shown value after a tick: with
-                // max 10, the value 9 gives 9/9 = 1.
-                barFloat = Convert.ToDouble(currentTimeLeft) / Convert.ToDouble(currentTimeMax-1);
+                // max 10, the value 9 gives 9/9 = 1. On first activation max itself is shown, so
+                // the ratio is capped at 1 to keep the bar inside its background.
+                barFloat = Math.Min(1.0, Convert.ToDouble(currentTimeLeft) / Convert.ToDouble(currentTimeMax-1));
             }
             rectBar.Width = barFloat * rectBarBack.ActualWidth;
 
