@@ -49,12 +49,12 @@ namespace ExerciseTimer
             // strip time information, keep only the exercise name after the last separator
             for (int i = 0; i < runningPlan.ExerciseNames.Count; i++)
             {
-                int lastIndexOfColumn = runningPlan.ExerciseNames[i].LastIndexOf(':');
-                if (lastIndexOfColumn != -1)
+                int lastIndexOfColon = runningPlan.ExerciseNames[i].LastIndexOf(':');
+                if (lastIndexOfColon != -1)
                 {
                     // Substring keeps the ':' itself, so Remove drops that first character;
                     // "40:15:Dipps" becomes "Dipps". A name ending in ':' becomes empty.
-                    string newExerciseNameString = runningPlan.ExerciseNames[i].Substring(lastIndexOfColumn);
+                    string newExerciseNameString = runningPlan.ExerciseNames[i].Substring(lastIndexOfColon);
                     runningPlan.ExerciseNames[i] = newExerciseNameString.Remove(0,1);
                 }
             }
