@@ -5,7 +5,7 @@ using Xunit;
 namespace ExerciseTimer.Tests
 {
     /// <summary>
-    /// The plan jobs of the main window, through AppLogic. AppLogic is static, so these tests stay
+    /// The main window's plan actions, through AppLogic. AppLogic is static, so these tests stay
     /// in one class and run one after another.
     /// </summary>
     public class AppLogicTests : IDisposable
